@@ -208,14 +208,12 @@ public class JobTests
         ps.bloodLossSpeed = 0f;
         ps.shield = 1f;
         Play.Frames(1);
-        GameObject prefab = Play.Npcs(true)[0].projectile;
-        GameObject shooter = Play.Npcs(true)[0].gameObject;
+        NPCScript shooter = Play.Npcs(true)[0];
 
         string output = "";
         for (int shot = 0; shot < 2; shot++)
         {
-            GameObject bullet = Object.Instantiate(prefab, ps.transform.position + new Vector3(-3f, 0f, 0f), Quaternion.identity);
-            bullet.GetComponent<ProjectileScript>().Initialise(new Vector3(1f, 0f, 0f), 10f, 5f, 100f, shooter);
+            Play.Fire(shooter, ps.transform.position + new Vector3(-3f, 0f, 0f), new Vector3(1f, 0f, 0f), 100f);
             output += Play.Frames(40);
         }
 
@@ -225,10 +223,8 @@ public class JobTests
         Assert.Contains("[sound] bulletImpact2", output);
         Assert.Empty(Object.FindObjectsOfType<ProjectileScript>());
 
-        GameObject wallBullet = Object.Instantiate(prefab, new Vector3(-3f, 0.5f, 10f), Quaternion.identity);
-        wallBullet.GetComponent<ProjectileScript>().Initialise(new Vector3(1f, 0f, 0f), 10f, 5f, 100f, shooter);
-        GameObject farBullet = Object.Instantiate(prefab, new Vector3(-3f, 0.5f, 30f), Quaternion.identity);
-        farBullet.GetComponent<ProjectileScript>().Initialise(new Vector3(-1f, 0f, 0f), 10f, 5f, 2f, shooter);
+        GameObject wallBullet = Play.Fire(shooter, new Vector3(-3f, 0.5f, 10f), new Vector3(1f, 0f, 0f), 100f);
+        GameObject farBullet = Play.Fire(shooter, new Vector3(-3f, 0.5f, 30f), new Vector3(-1f, 0f, 0f), 2f);
         Play.Frames(35);
         Assert.Empty(Object.FindObjectsOfType<ProjectileScript>());
         Assert.InRange(wallBullet.transform.position.x, -0.2f, 0f);

@@ -65,4 +65,14 @@ internal static class Play
         npc.GetComponent<NavMeshAgent>().isStopped = true;
         return npc;
     }
+
+    /// <summary>
+    /// Fires the shooter's projectile, 10 damage at speed 5, as NPCScript.Shoot does.
+    /// </summary>
+    public static GameObject Fire(NPCScript shooter, Vector3 from, Vector3 direction, float maxDistance)
+    {
+        GameObject bullet = Object.Instantiate(shooter.projectile, from, Quaternion.identity);
+        bullet.GetComponent<ProjectileScript>().Initialise(direction, 10f, 5f, maxDistance, shooter.gameObject);
+        return bullet;
+    }
 }

@@ -113,8 +113,7 @@ public class RuleTests
         Play.Frames(1);
         NPCScript shooter = Play.Place(Play.Npcs(true)[0], 0f, 10f);
         NPCScript other = Play.Place(Play.Npcs(false)[0], 0f, 8f);
-        GameObject bullet = Object.Instantiate(shooter.projectile, shooter.transform.position, Quaternion.identity);
-        bullet.GetComponent<ProjectileScript>().Initialise(new Vector3(0f, 0f, -1f), 10f, 5f, 100f, shooter.gameObject);
+        Play.Fire(shooter, shooter.transform.position, new Vector3(0f, 0f, -1f), 100f);
 
         Play.Frames(30);
 
