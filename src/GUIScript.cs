@@ -39,13 +39,12 @@ public class GUIScript : MonoBehaviour
         // current alpha gives zero and the loop is skipped.
         float changeSpeed = (value - blackFilter.color.a) / speed;
 
-        // Stops within 0.01 of the target rather than at equality, since per-frame steps rarely
-        // land exactly on it; a large frame step can overshoot past the tolerance, so the loop
-        // relies on steps staying small.
+        // Stops within 0.01 of the target rather than at equality; a step never passes the target,
+        // so a long frame ends the fade instead of overshooting it.
         while (Mathf.Abs(value - blackFilter.color.a) > 0.01f)
         {
             Color temp = blackFilter.color;
-            temp.a += changeSpeed * Time.deltaTime;
+            temp.a = Mathf.MoveTowards(temp.a, value, Mathf.Abs(changeSpeed) * Time.deltaTime);
             blackFilter.color = temp;
             yield return new WaitForEndOfFrame();
             Debug.Log("Wait");

@@ -29,7 +29,7 @@ public class MenuScript : MonoBehaviour
         while (Mathf.Abs(value - blackFilter.color.a) > 0.01f)
         {
             Color temp = blackFilter.color;
-            temp.a += changeSpeed * Time.deltaTime;
+            temp.a = Mathf.MoveTowards(temp.a, value, Mathf.Abs(changeSpeed) * Time.deltaTime);
             blackFilter.color = temp;
             yield return new WaitForEndOfFrame();
         }

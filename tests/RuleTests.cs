@@ -90,6 +90,24 @@ public class RuleTests
     }
 
     [Fact]
+    public void AFadeWhoseStepPassesTheToleranceStillEndsOnItsTarget()
+    {
+        Play.Load("Menu");
+        Object.FindObjectsOfType<MenuScript>()[0].fadeSpeed = 0.25f;
+        Play.Frames(1, KeyCode.Space);
+        Play.Frames(20);
+        Assert.Equal("Game", Engine.sceneName);
+
+        Play.Frames(60);
+        GUIScript gui = Play.Controller<GUIScript>();
+        gui.fadeOutSpeed = 0.25f;
+        Play.Player.blood = 0.5f;
+        Play.Frames(60);
+        Assert.Equal(1f, gui.blackFilter.color.a);
+        Assert.Empty(Object.FindObjectsOfType<NPCScript>());
+    }
+
+    [Fact]
     public void ADeadNPCStaysDead()
     {
         Play.Load("Game");

@@ -201,6 +201,18 @@ namespace UnityEngine
             return value;
         }
 
+        /// <summary>
+        /// Moves current toward target by at most maxDelta, never past it.
+        /// </summary>
+        public static float MoveTowards(float current, float target, float maxDelta)
+        {
+            if (Math.Abs(target - current) <= maxDelta)
+            {
+                return target;
+            }
+            return current + Math.Sign(target - current) * maxDelta;
+        }
+
         public static int RoundToInt(float value)
         {
             return (int)Math.Round(value, MidpointRounding.ToEven);
