@@ -69,7 +69,7 @@ public class JobTests
         GUIScript gui = Play.Controller<GUIScript>();
         Assert.Equal(99f, ps.blood, 0.01f);
         Assert.Equal((1f - (ps.blood - 50f)) / 50f, Play.Controller<SoundManager>().heartbeat.volume, 0.01f);
-        Assert.Equal(new[] { 9.9f, 7.4f, 4.9f, 2.4f }, gui.bloodDrops.Select(drop => (float)System.Math.Round(drop.color.r, 1)));
+        Assert.Equal(new[] { 3.96f, 2.96f, 1.96f, 0.96f }, gui.bloodDrops.Select(drop => (float)System.Math.Round(drop.color.r, 2)));
         Assert.Equal(new[] { gui.shieldDropSprite, gui.shieldDropSprite, gui.emptySprite }, gui.shieldDrops.Select(drop => drop.sprite));
         Assert.Equal("15", ps.totalBlood.text);
     }
