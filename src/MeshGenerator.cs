@@ -24,7 +24,7 @@ public class MeshGenerator : MonoBehaviour
             normal = -normal.normalized;
 
             Gizmos.DrawRay(points[i - 1], points[i] - points[i - 1]);
-            Gizmos.DrawRay(points[i - 1] + normal, points[i] - points[i - 1] - normal);
+            Gizmos.DrawRay(points[i - 1] + normal, points[i] - points[i - 1]);
 		}
 
         // Closing edge from the first to the last point, since the wall forms a loop.
