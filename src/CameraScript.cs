@@ -22,7 +22,7 @@ public class CameraScript : MonoBehaviour
     {
         orthSize = Camera.main.orthographicSize;
         // Cast to float avoids integer division; a 1920x1080 screen gives about 1.78.
-        ratio = (float) Screen.width / (float) Screen.height;
+        ratio = (float) Screen.width / Screen.height;
 
         bottomLeft = Camera.main.ViewportToWorldPoint(new Vector3(0, 0, 0));
         topRight = Camera.main.ViewportToWorldPoint(new Vector3(1, 1, 0));

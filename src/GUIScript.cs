@@ -108,7 +108,7 @@ public class GUIScript : MonoBehaviour
             // Brightness ramps per drop over its share of the blood: with 4 drops and blood 60, drop
             // 1 gets (0.6 - 0.25) * 4 = 1.4, clamped by the color to 1, and drop 2 gets 0.4; drops
             // beyond the current blood go negative and read as black.
-            float grayscale = (ps.blood / 100f - (float)i / (float)bloodDrops.Length) * bloodDrops.Length;
+            float grayscale = (ps.blood / 100f - (float)i / bloodDrops.Length) * bloodDrops.Length;
             bloodDrops[i].color = new Color(grayscale, grayscale, grayscale, 1);
         }
         for (int i = 0; i < shieldDrops.Length; i++)
