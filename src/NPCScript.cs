@@ -115,9 +115,9 @@ public class NPCScript : MonoBehaviour
     {
         // The direction is this frame's movement since the previous UpdateSprite call, so the
         // first call measures from the origin.
-        Vector3 dir = lastPos;
+        Vector3 previousPos = lastPos;
         lastPos = transform.position;
-        spriteManager.UpdateSpriteOrientation(lastPos - dir);
+        spriteManager.UpdateSpriteOrientation(lastPos - previousPos);
 
         // The bar stays hidden at full blood and once dead; for example 40 of 100 fills it to 0.4.
         if (blood < maxBlood && currentState!=NPCState.Dead)

@@ -252,14 +252,14 @@ public class PlayerScript : MonoBehaviour
                 return;
             }
 
-            float temp = Time.deltaTime * harvestSpeed;
+            float amount = Time.deltaTime * harvestSpeed;
 
             // The same amount drained from the NPC is added to the player, capped at 100 blood.
-            totalBloodHarvested += temp;
+            totalBloodHarvested += amount;
             
-            blood = Mathf.Min(blood + temp, 100f);
+            blood = Mathf.Min(blood + amount, 100f);
 
-            if (currentTargetScript.HarvestBlood(temp))
+            if (currentTargetScript.HarvestBlood(amount))
             {
                 //killed
                 blood = Mathf.Min(blood + harvestKillBonus, 100f);

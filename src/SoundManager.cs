@@ -82,9 +82,9 @@ public class SoundManager : MonoBehaviour
 
     public void OpenShop()
     {
-        AudioSource temp = shopTalk[Random.Range(0, shopTalk.Length)];
-        if (!temp.isPlaying)
-            temp.Play();
+        AudioSource talk = shopTalk[Random.Range(0, shopTalk.Length)];
+        if (!talk.isPlaying)
+            talk.Play();
     }
 
     public void BulletImpactHuman()
