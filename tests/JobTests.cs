@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 public class JobTests
 {
     [Fact]
-    public void J1_SpaceOnTheMenuFadesToBlackThenLoadsTheGame()
+    public void SpaceOnTheMenuFadesToBlackThenLoadsTheGame()
     {
         Play.Load("Menu");
         Image filter = Object.FindObjectsOfType<MenuScript>()[0].blackFilter;
@@ -24,7 +24,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_TheGameFadesInAndSpawnsInitialisedWalkersAndPolice()
+    public void TheGameFadesInAndSpawnsInitialisedWalkersAndPolice()
     {
         Play.Load("Game");
 
@@ -41,7 +41,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_KeysPushThePlayerTurnItsSpriteAndLoopTheWalkSound()
+    public void KeysPushThePlayerTurnItsSpriteAndLoopTheWalkSound()
     {
         Play.Load("Game");
         AudioSource walk = Play.Controller<SoundManager>().walk;
@@ -57,7 +57,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_BloodDrainsAndTheHeartbeatDropsAndTotalFollowIt()
+    public void BloodDrainsAndTheHeartbeatDropsAndTotalFollowIt()
     {
         Play.Load("Game");
         PlayerScript ps = Play.Player;
@@ -75,7 +75,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_TheNearestWalkerInRangeIsTargetedAndTinted()
+    public void TheNearestWalkerInRangeIsTargetedAndTinted()
     {
         Play.Load("Game");
         Play.Frames(1);
@@ -93,7 +93,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_SpaceDrainsTheTargetAndADrainedWalkerDiesForTheBonus()
+    public void SpaceDrainsTheTargetAndADrainedWalkerDiesForTheBonus()
     {
         Play.Load("Game");
         Play.Frames(1);
@@ -124,7 +124,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_ADeadNPCStaysAsACorpseAndPoliceSpawnFarFromThePlayer()
+    public void ADeadNPCStaysAsACorpseAndPoliceSpawnFarFromThePlayer()
     {
         Play.Load("Game");
         Play.Frames(1);
@@ -153,7 +153,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_WalkersGoRoundTheWaypointsWithoutTurningBack()
+    public void WalkersGoRoundTheWaypointsWithoutTurningBack()
     {
         Play.Load("Game");
         Play.Frames(1);
@@ -179,7 +179,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_AWarnedPolicemanChasesShootsAndGivesUpOutOfSight()
+    public void AWarnedPolicemanChasesShootsAndGivesUpOutOfSight()
     {
         Play.Load("Game");
         Play.Frames(1);
@@ -201,7 +201,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_ProjectilesCostAShieldChargeThenBloodAndBuildingsStopThem()
+    public void ProjectilesCostAShieldChargeThenBloodAndBuildingsStopThem()
     {
         Play.Load("Game");
         PlayerScript ps = Play.Player;
@@ -232,7 +232,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_TheShopOpensNearItsLocationAndSellsForBlood()
+    public void TheShopOpensNearItsLocationAndSellsForBlood()
     {
         Play.Load("Game");
         PlayerScript ps = Play.Player;
@@ -264,7 +264,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_DeathFadesOutToCreditsThenSpaceGoesBackToTheMenu()
+    public void DeathFadesOutToCreditsThenSpaceGoesBackToTheMenu()
     {
         Play.Load("Game");
         Play.Frames(60);
@@ -294,7 +294,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_RReloadsTheLevel()
+    public void RReloadsTheLevel()
     {
         Play.Load("Game");
         Play.Frames(1);
@@ -309,7 +309,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_TheCameraFollowsThePlayerWithinTheLimits()
+    public void TheCameraFollowsThePlayerWithinTheLimits()
     {
         Play.Load("Game");
         Play.Player.bloodLossSpeed = 0f;
@@ -328,7 +328,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_TheFPSCounterShowsFramesPerSecond()
+    public void TheFPSCounterShowsFramesPerSecond()
     {
         Play.Load("Game");
 
